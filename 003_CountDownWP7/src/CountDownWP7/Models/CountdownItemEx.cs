@@ -1,0 +1,51 @@
+using System;
+using System.IO.IsolatedStorage;
+using Microsoft.Phone.Scheduler;
+using Microsoft.Phone.Shell;
+using System.Collections.Generic;
+using System.Windows;
+
+namespace CountDownWP7.Models
+{
+    /// <summary>
+    /// Tile and alarm helpers that swallow every exception, so a failure here never reaches the
+    /// caller.
+    /// </summary>
+    static class CountdownItemEx
+    {
+        public static void CreateLiveTile(this CountdownItem item)
+        {
+            try
+            {
+                var tile = item.GetTileData();
+                ShellTile.Create(item.NavigateUri, tile);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void SetAlarm(this CountdownItem item)
+        {
+            try
+            {
+                var alarmname = item.Guid.ToString();
+                // An existing alarm with this item's Guid is removed first, since the name is
+                // reused for the new one.
+                if (ScheduledActionService.Find(alarmname) != null)
+                {
+                    ScheduledActionService.Remove(alarmname);
+                }
+
+                var alarm = item.GetAlarm();
+                
+                ScheduledActionService.Add(alarm);
+                // Set only after Add succeeds; if any step throws, IsAlarm keeps its old value.
+                item.IsAlarm = true;
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
