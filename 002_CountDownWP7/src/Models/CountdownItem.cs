@@ -206,6 +206,12 @@ namespace CountDownWP7.Models
 
                 return _isLiveTile.Value;
             }
+
+            set
+            {
+                _isLiveTile = value;
+                OnPropertyChanged("IsLiveTile");
+            }
         }
 
         public bool IsAlarm

@@ -19,6 +19,8 @@ namespace CountDownWP7.Models
             {
                 var tile = item.GetTileData();
                 ShellTile.Create(item.NavigateUri, tile);
+                // Set only after Create succeeds, as SetAlarm does for IsAlarm.
+                item.IsLiveTile = true;
             }
             catch (Exception)
             {

@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using CountDownWP7.Models;
+using CountDownWP7.Helpers;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

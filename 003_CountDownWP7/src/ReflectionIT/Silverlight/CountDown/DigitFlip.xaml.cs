@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using System.Windows.Shapes;
 
 namespace ReflectionIT.Silverlight.CountDown
 {
