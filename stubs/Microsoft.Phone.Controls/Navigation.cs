@@ -164,10 +164,11 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(ParseQuery(source));
             Content = page;
             CurrentSource = source;
-            page.OnNavigatedTo(e);
-            page.RaiseLoaded();
+            // As on the phone: the frame's Navigated comes before the page's OnNavigatedTo.
             if (Navigated != null)
                 Navigated(this, e);
+            page.OnNavigatedTo(e);
+            page.RaiseLoaded();
         }
 
         /// <summary>The Back key: the page may cancel it, else the frame goes back (or the app closes).</summary>

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
 
 namespace StandIn
 {
@@ -20,6 +21,16 @@ namespace StandIn
             var list = item == null ? null : item.Parent as Selector;
             if (list != null)
                 list.SelectedItem = item;
+        }
+
+        /// <summary>A tap on an application bar button or menu item.</summary>
+        public static void Click(object applicationBarItem)
+        {
+            var button = applicationBarItem as ApplicationBarIconButton;
+            if (button != null)
+                button.RaiseClick();
+            else
+                ((ApplicationBarMenuItem)applicationBarItem).RaiseClick();
         }
 
         /// <summary>A double tap: the element and its parents raise DoubleTap.</summary>

@@ -4,7 +4,7 @@ using System.Windows;
 
 namespace StandIn
 {
-    public static partial class Phone
+    public static class Phone
     {
         /// <summary>
         /// Wipes the isolated store and forgets all that the stand-in keeps in memory, as a new phone.
@@ -21,9 +21,13 @@ namespace StandIn
             }
             Application.Current = null;
             MessageBox.Reset();
-            ResetServices();
+            System.IO.IsolatedStorage.IsolatedStorageSettings.Reset();
+            Microsoft.Phone.Shell.PhoneApplicationService.Reset();
+            Microsoft.Phone.Marketplace.LicenseInformation.Reset();
+            Microsoft.Xna.Framework.GamerServices.Guide.Reset();
+            SlickThought.Phone.TrialManager.Reset();
+            Launchers.Reset();
+            Calendar.Reset();
         }
-
-        static partial void ResetServices();
     }
 }
