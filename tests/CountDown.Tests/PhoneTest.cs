@@ -62,6 +62,12 @@ namespace CountDown.Tests
                 return store.FileExists(name);
         }
 
+        protected static void DeleteFile(string name)
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                store.DeleteFile(name);
+        }
+
         protected static string Front(CountdownItem item)
         {
             return "Shared\\ShellContent\\front-" + item.Guid + ".jpg";
