@@ -74,9 +74,6 @@ namespace System.Windows.Navigation
 
         internal NavigationService(PhoneApplicationFrame frame) { _frame = frame; }
 
-        public bool CanGoBack { get { return _frame.CanGoBack; } }
-        public IEnumerable<JournalEntry> BackStack { get { return _frame.BackStack; } }
-
         public bool Navigate(Uri source) { return _frame.Navigate(source); }
         public void GoBack() { _frame.GoBack(); }
         public JournalEntry RemoveBackEntry() { return _frame.RemoveBackEntry(); }
@@ -85,10 +82,6 @@ namespace System.Windows.Navigation
 
 namespace Microsoft.Phone.Controls
 {
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
-
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2 }
-
     public class PhoneApplicationFrame : ContentControl
     {
         private readonly Stack<JournalEntry> _backStack = new Stack<JournalEntry>();
@@ -105,7 +98,6 @@ namespace Microsoft.Phone.Controls
 
         public Uri CurrentSource { get; private set; }
         public bool CanGoBack { get { return _backStack.Count > 0; } }
-        public IEnumerable<JournalEntry> BackStack { get { return _backStack; } }
 
         /// <summary>Stand-in only: true while a navigation is queued and not yet done.</summary>
         internal bool IsNavigating { get { return _pending > 0; } }
@@ -224,12 +216,6 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
         public IApplicationBar ApplicationBar { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
-        public PageOrientation Orientation { get; set; }
-        public IDictionary<string, object> State { get { return _state; } }
-
-        private readonly Dictionary<string, object> _state = new Dictionary<string, object>();
-
         public event EventHandler<CancelEventArgs> BackKeyPress;
 
         protected internal virtual void OnNavigatedTo(NavigationEventArgs e) { }

@@ -1,5 +1,4 @@
-// Stand-in for the Microsoft Advertising SDK for Windows Phone (not the product): a plain control that
-// holds its ids; no ad is fetched or shown.
+// Stand-in for the Microsoft Advertising SDK (not the product): a plain control that holds its ids.
 namespace Microsoft.Advertising.Mobile.UI
 {
     public class AdControl : System.Windows.Controls.Control

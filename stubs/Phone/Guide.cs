@@ -1,5 +1,4 @@
-// Stand-in for XNA's GamerServices on the phone (not the product): the asynchronous message box. It
-// stays open until the host gives the person's answer; the callback then runs on a thread-pool thread.
+// Stand-in for XNA's GamerServices on the phone (not the product): the asynchronous message box.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,116 +16,54 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     public static class Guide
     {
-        private static readonly object _gate = new object();
-        private static MessageBoxCall _pending;
+        private static volatile Box _pending;
 
         public static IAsyncResult BeginShowMessageBox(string title, string text, IEnumerable<string> buttons, int focusButton,
             MessageBoxIcon icon, AsyncCallback callback, object state)
         {
-            if (buttons == null)
-                throw new ArgumentNullException("buttons");
-            lock (_gate)
-            {
-                if (_pending != null)
-                    throw new InvalidOperationException("A message box is shown already.");
-                _pending = new MessageBoxCall(title, text, buttons.ToList(), callback, state);
-                return _pending;
-            }
+            return _pending = new Box { Title = title, Text = text, Buttons = buttons.ToList(), Callback = callback, AsyncState = state };
         }
 
-        /// <summary>Waits until the person answered; the button's index, or null for Back.</summary>
+        /// <summary>Waits for the answer: the button's index, or null for Back.</summary>
         public static int? EndShowMessageBox(IAsyncResult result)
         {
-            var box = result as MessageBoxCall;
-            if (box == null)
-                throw new ArgumentException("The result is not one of BeginShowMessageBox.", "result");
-            box.AsyncWaitHandle.WaitOne();
-            return box.Button;
+            result.AsyncWaitHandle.WaitOne();
+            return ((Box)result).Button;
         }
 
-        /// <summary>Stand-in only: the open message box's title, or null.</summary>
-        public static string PendingTitle
-        {
-            get { lock (_gate) return _pending == null ? null : _pending.Title; }
-        }
+        /// <summary>Stand-in only: the open message box's title, text and buttons (null when none is open).</summary>
+        public static string PendingTitle => _pending?.Title;
+        public static string PendingText => _pending?.Text;
+        public static IList<string> PendingButtons => _pending?.Buttons;
 
-        /// <summary>Stand-in only: the open message box's text, or null.</summary>
-        public static string PendingText
-        {
-            get { lock (_gate) return _pending == null ? null : _pending.Text; }
-        }
-
-        /// <summary>Stand-in only: the open message box's button texts, or null.</summary>
-        public static IList<string> PendingButtons
-        {
-            get { lock (_gate) return _pending == null ? null : _pending.Buttons.AsReadOnly(); }
-        }
-
-        /// <summary>
-        /// Stand-in only: the person presses the button of that index (null: Back). The box closes and its
-        /// callback runs on a thread-pool thread.
-        /// </summary>
+        /// <summary>Stand-in only: the person presses the button of that index (null: Back).</summary>
         public static void Answer(int? button)
         {
-            MessageBoxCall box;
-            lock (_gate)
-            {
-                box = _pending;
-                if (box == null)
-                    throw new InvalidOperationException("No message box is shown.");
-                if (button.HasValue && (button.Value < 0 || button.Value >= box.Buttons.Count))
-                    throw new ArgumentOutOfRangeException("button");
-                _pending = null;
-            }
-            box.Complete(button);
+            var box = _pending;
+            _pending = null;
+            box.Button = button;
+            box.IsCompleted = true;
+            box.Done.Set();
+            // The callback runs on the thread pool, as XNA's does; the answer returns once it has run.
             if (box.Callback != null)
-                ThreadPool.QueueUserWorkItem(unused => box.Callback(box));
+                System.Threading.Tasks.Task.Run(() => box.Callback(box)).Wait();
         }
 
-        /// <summary>Closes any open message box unanswered, without its callback.</summary>
-        internal static void Reset()
+        internal static void Reset() => _pending = null;
+
+        private sealed class Box : IAsyncResult
         {
-            lock (_gate)
-                _pending = null;
-        }
+            public readonly ManualResetEvent Done = new ManualResetEvent(false);
+            public string Title;
+            public string Text;
+            public List<string> Buttons;
+            public AsyncCallback Callback;
+            public int? Button;
 
-        private sealed class MessageBoxCall : IAsyncResult
-        {
-            private readonly ManualResetEvent _done = new ManualResetEvent(false);
-
-            public MessageBoxCall(string title, string text, List<string> buttons, AsyncCallback callback, object state)
-            {
-                Title = title;
-                Text = text;
-                Buttons = buttons;
-                Callback = callback;
-                AsyncState = state;
-            }
-
-            public string Title { get; private set; }
-            public string Text { get; private set; }
-            public List<string> Buttons { get; private set; }
-            public AsyncCallback Callback { get; private set; }
-            public int? Button { get; private set; }
-            public object AsyncState { get; private set; }
-            public bool IsCompleted { get; private set; }
-
-            public WaitHandle AsyncWaitHandle
-            {
-                get { return _done; }
-            }
-
-            public bool CompletedSynchronously
-            {
-                get { return false; }
-            }
-
-            public void Complete(int? button)
-            {
-                Button = button;
-                IsCompleted = true;
-                _done.Set();
-            }
+            public object AsyncState { get; set; }
+            public bool IsCompleted { get; set; }
+            public WaitHandle AsyncWaitHandle => Done;
+            public bool CompletedSynchronously => false;
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the phone (not the product): Microsoft.Phone.Shell. Tiles are kept in a file of the
-// isolated store so that the background agent's process sees what the app pinned; the application
-// bar, the system tray and the lifetime events hold their values and raise what the host asks for.
+// isolated store, so the background agent's process sees what the app pinned.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,162 +25,79 @@ namespace Microsoft.Phone.Shell
         public Uri BackBackgroundImage { get; set; }
     }
 
-    /// <summary>
-    /// A tile on the start screen. The application's own tile (navigation URI "/") is always there and
-    /// comes first; the others are the secondary tiles the app created.
-    /// </summary>
+    /// <summary>A secondary tile. Stand-in only: the data properties give its values as read or updated.</summary>
     public sealed class ShellTile
     {
         private const string FileName = "__StandIn.Tiles.xml";
-        private const string ApplicationTileUri = "/";
+        private XElement _tile;
 
-        private ShellTile(XElement element)
+        private ShellTile(XElement tile)
         {
-            Take(element);
+            _tile = tile;
         }
 
-        public Uri NavigationUri { get; private set; }
+        public Uri NavigationUri => GetUri("NavigationUri");
+        public string Title => (string)_tile.Attribute("Title");
+        public Uri BackgroundImage => GetUri("BackgroundImage");
+        public int? Count => (int?)_tile.Attribute("Count");
+        public string BackTitle => (string)_tile.Attribute("BackTitle");
+        public string BackContent => (string)_tile.Attribute("BackContent");
+        public Uri BackBackgroundImage => GetUri("BackBackgroundImage");
 
-        /// <summary>Stand-in only: the tile's values as last read from the store or updated through this object.</summary>
-        public string Title { get; private set; }
-        /// <summary>Stand-in only: see Title.</summary>
-        public Uri BackgroundImage { get; private set; }
-        /// <summary>Stand-in only: see Title.</summary>
-        public int? Count { get; private set; }
-        /// <summary>Stand-in only: see Title.</summary>
-        public string BackTitle { get; private set; }
-        /// <summary>Stand-in only: see Title.</summary>
-        public string BackContent { get; private set; }
-        /// <summary>Stand-in only: see Title.</summary>
-        public Uri BackBackgroundImage { get; private set; }
-
-        /// <summary>Read anew from the store each time, so changes of another process show.</summary>
-        public static IEnumerable<ShellTile> ActiveTiles
-        {
-            get
-            {
-                var document = StoreFiles.Read(FileName);
-                var elements = document == null ? new List<XElement>() : document.Root.Elements("Tile").ToList();
-                var tiles = elements.Select(e => new ShellTile(e)).ToList();
-                if (!elements.Any(e => (string)e.Attribute("uri") == ApplicationTileUri))
-                    tiles.Insert(0, new ShellTile(NewElement(new Uri(ApplicationTileUri, UriKind.Relative))));
-                return tiles;
-            }
-        }
+        /// <summary>Read anew from the store each time, so what another process changed shows.</summary>
+        public static IEnumerable<ShellTile> ActiveTiles => StoreFiles.Read(FileName).Elements().Select(e => new ShellTile(e)).ToList();
 
         public static void Create(Uri navigationUri, ShellTileData initialData)
         {
-            if (navigationUri == null)
-                throw new ArgumentNullException("navigationUri");
-            if (initialData == null)
-                throw new ArgumentNullException("initialData");
-            StoreFiles.Change(FileName, "Tiles", root =>
+            StoreFiles.Change(FileName, root =>
             {
-                if (navigationUri.OriginalString == ApplicationTileUri || Find(root, navigationUri.OriginalString) != null)
-                    throw new InvalidOperationException("A tile with the navigation URI '" + navigationUri.OriginalString + "' exists already.");
-                var element = NewElement(navigationUri);
-                Apply(element, initialData);
-                root.Add(element);
+                if (Find(root, navigationUri) != null)
+                    throw new InvalidOperationException("A tile for " + navigationUri + " exists already.");
+                var tile = new XElement("Tile");
+                Set(tile, "NavigationUri", navigationUri);
+                Set(tile, initialData);
+                root.Add(tile);
             });
         }
 
-        /// <summary>A null field of the data leaves the tile's value; an empty URI clears the image.</summary>
+        /// <summary>A null field leaves the tile's value as it is; an empty URI clears it.</summary>
         public void Update(ShellTileData data)
         {
-            if (data == null)
-                throw new ArgumentNullException("data");
-            var uri = NavigationUri.OriginalString;
-            StoreFiles.Change(FileName, "Tiles", root =>
-            {
-                var element = Find(root, uri);
-                if (element == null)
-                {
-                    if (uri != ApplicationTileUri)
-                        throw new InvalidOperationException("The tile '" + uri + "' no longer exists.");
-                    root.AddFirst(element = NewElement(NavigationUri));
-                }
-                Apply(element, data);
-                Take(element);
-            });
+            StoreFiles.Change(FileName, root => Set(_tile = Find(root, NavigationUri), data));
         }
 
         public void Delete()
         {
-            var uri = NavigationUri.OriginalString;
-            if (uri == ApplicationTileUri)
-                throw new InvalidOperationException("The application's own tile cannot be deleted.");
-            StoreFiles.Change(FileName, "Tiles", root =>
-            {
-                var element = Find(root, uri);
-                if (element == null)
-                    throw new InvalidOperationException("The tile '" + uri + "' no longer exists.");
-                element.Remove();
-            });
+            StoreFiles.Change(FileName, root => Find(root, NavigationUri).Remove());
         }
 
-        private static XElement Find(XElement root, string uri)
+        private static XElement Find(XElement root, Uri uri) =>
+            root.Elements().FirstOrDefault(e => (string)e.Attribute("NavigationUri") == uri.OriginalString);
+
+        private static void Set(XElement tile, ShellTileData data)
         {
-            return root.Elements("Tile").FirstOrDefault(e => (string)e.Attribute("uri") == uri);
+            var standard = data as StandardTileData ?? new StandardTileData();
+            Set(tile, "Title", data.Title);
+            Set(tile, "BackgroundImage", standard.BackgroundImage);
+            Set(tile, "Count", standard.Count);
+            Set(tile, "BackTitle", standard.BackTitle);
+            Set(tile, "BackContent", standard.BackContent);
+            Set(tile, "BackBackgroundImage", standard.BackBackgroundImage);
         }
 
-        private static XElement NewElement(Uri navigationUri)
+        private static void Set(XElement tile, string name, object value)
         {
-            return new XElement("Tile",
-                new XAttribute("uri", navigationUri.OriginalString),
-                new XAttribute("absolute", navigationUri.IsAbsoluteUri));
+            if (value is Uri uri)
+                tile.SetAttributeValue(name, uri.OriginalString.Length == 0 ? null : uri.OriginalString);
+            else if (value != null)
+                tile.SetAttributeValue(name, value);
         }
 
-        private static void Apply(XElement tile, ShellTileData data)
+        private Uri GetUri(string name)
         {
-            SetText(tile, "Title", data.Title);
-            var standard = data as StandardTileData;
-            if (standard == null)
-                return;
-            SetUri(tile, "BackgroundImage", standard.BackgroundImage);
-            if (standard.Count.HasValue)
-                tile.SetElementValue("Count", standard.Count.Value);
-            SetText(tile, "BackTitle", standard.BackTitle);
-            SetText(tile, "BackContent", standard.BackContent);
-            SetUri(tile, "BackBackgroundImage", standard.BackBackgroundImage);
-        }
-
-        private static void SetText(XElement tile, string name, string value)
-        {
-            if (value != null)
-                tile.SetElementValue(name, value);
-        }
-
-        private static void SetUri(XElement tile, string name, Uri value)
-        {
-            if (value == null)
-                return;
-            if (value.OriginalString.Length == 0)
-            {
-                tile.SetElementValue(name, null);
-                return;
-            }
-            tile.SetElementValue(name, value.OriginalString);
-            tile.Element(name).SetAttributeValue("absolute", value.IsAbsoluteUri);
-        }
-
-        private static Uri GetUri(XElement element)
-        {
-            if (element == null)
-                return null;
-            var absolute = (bool)element.Attribute("absolute");
-            var text = element.Name == "Tile" ? (string)element.Attribute("uri") : element.Value;
-            return new Uri(text, absolute ? UriKind.Absolute : UriKind.Relative);
-        }
-
-        private void Take(XElement tile)
-        {
-            NavigationUri = GetUri(tile);
-            Title = (string)tile.Element("Title");
-            BackgroundImage = GetUri(tile.Element("BackgroundImage"));
-            Count = (int?)tile.Element("Count");
-            BackTitle = (string)tile.Element("BackTitle");
-            BackContent = (string)tile.Element("BackContent");
-            BackBackgroundImage = GetUri(tile.Element("BackBackgroundImage"));
+            var text = (string)_tile.Attribute(name);
+            // An absolute URI has a scheme: one that starts with "/" is relative, not a Unix path.
+            return text == null ? null : new Uri(text, text.StartsWith("/") ? UriKind.Relative : UriKind.RelativeOrAbsolute);
         }
     }
 
@@ -204,13 +120,10 @@ namespace Microsoft.Phone.Shell
             IsApplicationInstancePreserved = isApplicationInstancePreserved;
         }
 
-        public bool IsApplicationInstancePreserved { get; private set; }
+        public bool IsApplicationInstancePreserved { get; }
     }
 
-    /// <summary>
-    /// The app's lifetime events. State is kept across instances in this process, as the phone keeps it
-    /// across tombstoning; a new launch starts it empty.
-    /// </summary>
+    /// <summary>The app's lifetime events. State outlives the instance in this process, as across tombstoning.</summary>
     public class PhoneApplicationService : IApplicationService
     {
         private static readonly Dictionary<string, object> _state = new Dictionary<string, object>();
@@ -222,10 +135,7 @@ namespace Microsoft.Phone.Shell
 
         public static PhoneApplicationService Current { get; private set; }
 
-        public IDictionary<string, object> State
-        {
-            get { return _state; }
-        }
+        public IDictionary<string, object> State => _state;
 
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ClosingEventArgs> Closing;
@@ -240,37 +150,25 @@ namespace Microsoft.Phone.Shell
         {
         }
 
-        /// <summary>Stand-in only: the app is started anew from its tile; State starts empty.</summary>
+        /// <summary>Stand-in only: the app is started anew, with an empty State.</summary>
         public void RaiseLaunching()
         {
             _state.Clear();
-            if (Launching != null)
-                Launching(this, new LaunchingEventArgs());
+            Launching?.Invoke(this, new LaunchingEventArgs());
         }
 
         /// <summary>Stand-in only: the person leaves the app with Back; State is dropped.</summary>
         public void RaiseClosing()
         {
-            if (Closing != null)
-                Closing(this, new ClosingEventArgs());
+            Closing?.Invoke(this, new ClosingEventArgs());
             _state.Clear();
         }
 
-        /// <summary>Stand-in only: the person leaves the app for another (Start, a launcher, a chooser).</summary>
-        public void RaiseDeactivated()
-        {
-            if (Deactivated != null)
-                Deactivated(this, new DeactivatedEventArgs());
-        }
+        public void RaiseDeactivated() => Deactivated?.Invoke(this, new DeactivatedEventArgs());
 
         /// <summary>Stand-in only: the person comes back; false when the app was tombstoned and built anew.</summary>
-        public void RaiseActivated(bool instancePreserved)
-        {
-            if (Activated != null)
-                Activated(this, new ActivatedEventArgs(instancePreserved));
-        }
+        public void RaiseActivated(bool instancePreserved) => Activated?.Invoke(this, new ActivatedEventArgs(instancePreserved));
 
-        /// <summary>Forgets the current service and the State.</summary>
         internal static void Reset()
         {
             Current = null;
@@ -289,27 +187,10 @@ namespace Microsoft.Phone.Shell
     [ContentProperty("Buttons")]
     public class ApplicationBar : IApplicationBar
     {
-        private readonly List<object> _buttons = new List<object>();
-        private readonly List<object> _menuItems = new List<object>();
-
-        public ApplicationBar()
-        {
-            IsVisible = true;
-            IsMenuEnabled = true;
-        }
-
-        public bool IsVisible { get; set; }
-        public bool IsMenuEnabled { get; set; }
-
-        public IList Buttons
-        {
-            get { return _buttons; }
-        }
-
-        public IList MenuItems
-        {
-            get { return _menuItems; }
-        }
+        public bool IsVisible { get; set; } = true;
+        public bool IsMenuEnabled { get; set; } = true;
+        public IList Buttons { get; } = new List<object>();
+        public IList MenuItems { get; } = new List<object>();
     }
 
     public class ApplicationBarIconButton
@@ -319,12 +200,7 @@ namespace Microsoft.Phone.Shell
 
         public event EventHandler Click;
 
-        /// <summary>The person taps the button.</summary>
-        internal void RaiseClick()
-        {
-            if (Click != null)
-                Click(this, EventArgs.Empty);
-        }
+        internal void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
     public class ApplicationBarMenuItem
@@ -333,25 +209,13 @@ namespace Microsoft.Phone.Shell
 
         public event EventHandler Click;
 
-        /// <summary>Raises Click; a subclass may override it to react to the tap.</summary>
-        protected virtual void OnClick()
-        {
-            if (Click != null)
-                Click(this, EventArgs.Empty);
-        }
-
-        /// <summary>The person taps the menu item.</summary>
-        internal void RaiseClick()
-        {
-            OnClick();
-        }
+        internal void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);
     }
 
     public class ProgressIndicator : DependencyObject
     {
         public bool IsVisible { get; set; }
         public bool IsIndeterminate { get; set; }
-        public string Text { get; set; }
     }
 
     public static class SystemTray
@@ -362,24 +226,13 @@ namespace Microsoft.Phone.Shell
         public static readonly DependencyProperty ProgressIndicatorProperty =
             DependencyProperty.RegisterAttached("ProgressIndicator", typeof(ProgressIndicator), typeof(SystemTray), null);
 
-        public static bool GetIsVisible(DependencyObject element)
-        {
-            return (bool)element.GetValue(IsVisibleProperty);
-        }
+        public static bool GetIsVisible(DependencyObject element) => (bool)element.GetValue(IsVisibleProperty);
 
-        public static void SetIsVisible(DependencyObject element, bool isVisible)
-        {
-            element.SetValue(IsVisibleProperty, isVisible);
-        }
+        public static void SetIsVisible(DependencyObject element, bool isVisible) => element.SetValue(IsVisibleProperty, isVisible);
 
-        public static ProgressIndicator GetProgressIndicator(DependencyObject element)
-        {
-            return (ProgressIndicator)element.GetValue(ProgressIndicatorProperty);
-        }
+        public static ProgressIndicator GetProgressIndicator(DependencyObject element) => (ProgressIndicator)element.GetValue(ProgressIndicatorProperty);
 
-        public static void SetProgressIndicator(DependencyObject element, ProgressIndicator progressIndicator)
-        {
+        public static void SetProgressIndicator(DependencyObject element, ProgressIndicator progressIndicator) =>
             element.SetValue(ProgressIndicatorProperty, progressIndicator);
-        }
     }
 }

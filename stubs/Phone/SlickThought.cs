@@ -1,6 +1,4 @@
-// Stand-in for the SlickThought.Phone trial-management library (not the product): a small replacement
-// written from the app's calls. The trial is the phone's license; usage is counted in the settings.
-using System;
+// Stand-in for the SlickThought.Phone trial library (not the product), written from the app's calls.
 using System.IO.IsolatedStorage;
 using System.Windows;
 using Microsoft.Phone.Marketplace;
@@ -12,32 +10,25 @@ namespace SlickThought.Phone
         bool IsExpired { get; }
     }
 
-    /// <summary>Expires once the app was used more than MaxUsage times; the count outlives the process.</summary>
+    /// <summary>Expired once the app was used more than MaxUsage times.</summary>
     public class UsageExpirationPolicy : IExpirationPolicy
     {
-        private const string UsageCountKey = "SlickThought.UsageExpirationPolicy.UsageCount";
+        private const string Key = "SlickThought.UsageCount";
 
         public int MaxUsage { get; set; }
 
+        /// <summary>Kept in the settings, saved at once.</summary>
         public int UsageCount
         {
-            get
-            {
-                object value;
-                return IsolatedStorageSettings.ApplicationSettings.TryGetValue(UsageCountKey, out value) ? (int)value : 0;
-            }
+            get => IsolatedStorageSettings.ApplicationSettings.TryGetValue(Key, out var count) ? (int)count : 0;
             set
             {
-                var settings = IsolatedStorageSettings.ApplicationSettings;
-                settings[UsageCountKey] = value;
-                settings.Save();
+                IsolatedStorageSettings.ApplicationSettings[Key] = value;
+                IsolatedStorageSettings.ApplicationSettings.Save();
             }
         }
 
-        public bool IsExpired
-        {
-            get { return UsageCount > MaxUsage; }
-        }
+        public bool IsExpired => UsageCount > MaxUsage;
     }
 
     public class TrialManager : IApplicationService
@@ -51,15 +42,9 @@ namespace SlickThought.Phone
 
         public IExpirationPolicy ApplicationPolicy { get; set; }
 
-        public bool IsExpired
-        {
-            get { return ApplicationPolicy != null && ApplicationPolicy.IsExpired; }
-        }
+        public bool IsExpired => ApplicationPolicy?.IsExpired == true;
 
-        public bool IsTrial()
-        {
-            return new LicenseInformation().IsTrial();
-        }
+        public bool IsTrial() => new LicenseInformation().IsTrial();
 
         public void StartService(ApplicationServiceContext context)
         {
@@ -69,10 +54,6 @@ namespace SlickThought.Phone
         {
         }
 
-        /// <summary>Forgets the current manager.</summary>
-        internal static void Reset()
-        {
-            Current = null;
-        }
+        internal static void Reset() => Current = null;
     }
 }

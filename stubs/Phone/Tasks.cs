@@ -1,5 +1,4 @@
-// Stand-in for the phone (not the product): Microsoft.Phone.Tasks. Each launcher and chooser that is
-// shown is recorded for the host; the photo chooser completes when the host gives the person's answer.
+// Stand-in for the phone (not the product): Microsoft.Phone.Tasks, recording what is shown for the host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,39 +22,17 @@ namespace Microsoft.Phone.Tasks
 
     public class TaskEventArgs : EventArgs
     {
-        public TaskEventArgs()
-        {
-        }
-
-        public TaskEventArgs(TaskResult taskResult)
-        {
-            TaskResult = taskResult;
-        }
-
-        public TaskResult TaskResult { get; set; }
-        public Exception Error { get; set; }
+        public TaskResult TaskResult { get; internal set; }
     }
 
     public class PhotoResult : TaskEventArgs
     {
-        public PhotoResult()
-        {
-        }
-
-        public PhotoResult(TaskResult taskResult) : base(taskResult)
-        {
-        }
-
         public Stream ChosenPhoto { get; internal set; }
-        public string OriginalFileName { get; internal set; }
     }
 
     public sealed class MarketplaceDetailTask
     {
-        public void Show()
-        {
-            StandIn.Launchers.Record(this);
-        }
+        public void Show() => StandIn.Launchers.Shown.Add(this);
     }
 
     public sealed class MarketplaceSearchTask
@@ -63,18 +40,12 @@ namespace Microsoft.Phone.Tasks
         public string SearchTerms { get; set; }
         public MarketplaceContentType ContentType { get; set; }
 
-        public void Show()
-        {
-            StandIn.Launchers.Record(this);
-        }
+        public void Show() => StandIn.Launchers.Shown.Add(this);
     }
 
     public sealed class MarketplaceReviewTask
     {
-        public void Show()
-        {
-            StandIn.Launchers.Record(this);
-        }
+        public void Show() => StandIn.Launchers.Shown.Add(this);
     }
 
     public sealed class EmailComposeTask
@@ -83,22 +54,15 @@ namespace Microsoft.Phone.Tasks
         public string Subject { get; set; }
         public string Body { get; set; }
 
-        public void Show()
-        {
-            StandIn.Launchers.Record(this);
-        }
+        public void Show() => StandIn.Launchers.Shown.Add(this);
     }
 
     public sealed class ShareLinkTask
     {
         public string Title { get; set; }
         public Uri LinkUri { get; set; }
-        public string Message { get; set; }
 
-        public void Show()
-        {
-            StandIn.Launchers.Record(this);
-        }
+        public void Show() => StandIn.Launchers.Shown.Add(this);
     }
 
     public sealed class PhotoChooserTask
@@ -109,73 +73,40 @@ namespace Microsoft.Phone.Tasks
 
         public event EventHandler<PhotoResult> Completed;
 
-        /// <summary>Opens the chooser: it waits for the person's answer (StandIn.Launchers.ChoosePhoto).</summary>
+        /// <summary>Opens the chooser until the person answers (StandIn.Launchers.ChoosePhoto).</summary>
         public void Show()
         {
-            StandIn.Launchers.Record(this);
-            StandIn.Launchers.PendingChooser = this;
+            StandIn.Launchers.Shown.Add(this);
+            StandIn.Launchers.Chooser = this;
         }
 
-        internal void Complete(PhotoResult result)
-        {
-            if (Completed != null)
-                Completed(this, result);
-        }
+        internal void Complete(PhotoResult result) => Completed?.Invoke(this, result);
     }
 }
 
 namespace StandIn
 {
-    /// <summary>Stand-in only: the launchers and choosers the app showed, and the person's answers to them.</summary>
+    /// <summary>Stand-in only: the launchers and choosers the app showed, and the person's answers.</summary>
     public static class Launchers
     {
-        private static readonly List<object> _shown = new List<object>();
+        internal static PhotoChooserTask Chooser;
 
-        /// <summary>Stand-in only: every launcher and chooser shown, in order.</summary>
-        public static List<object> Shown
-        {
-            get { return _shown; }
-        }
+        /// <summary>Every launcher and chooser shown, in order.</summary>
+        public static List<object> Shown { get; } = new List<object>();
 
-        internal static PhotoChooserTask PendingChooser { get; set; }
-
-        internal static void Record(object task)
-        {
-            lock (_shown)
-                _shown.Add(task);
-        }
-
-        /// <summary>
-        /// Stand-in only: the person picks a photo (null: presses Back). The open chooser's Completed is
-        /// raised on the UI thread with OK and the photo, or with Cancel.
-        /// </summary>
+        /// <summary>The person picks the photo (null: presses Back); the open chooser completes on the UI thread.</summary>
         public static void ChoosePhoto(Stream photo)
         {
-            var chooser = PendingChooser;
-            if (chooser == null)
-                throw new InvalidOperationException("No photo chooser is open.");
-            PendingChooser = null;
-            PhotoResult result;
-            if (photo == null)
-                result = new PhotoResult(TaskResult.Cancel);
-            else
-            {
-                var file = photo as FileStream;
-                result = new PhotoResult(TaskResult.OK)
-                {
-                    ChosenPhoto = photo,
-                    OriginalFileName = file != null ? file.Name : null
-                };
-            }
+            var chooser = Chooser;
+            Chooser = null;
+            var result = new PhotoResult { TaskResult = photo == null ? TaskResult.Cancel : TaskResult.OK, ChosenPhoto = photo };
             Deployment.Current.Dispatcher.BeginInvoke(() => chooser.Complete(result));
         }
 
-        /// <summary>Forgets what was shown and any open chooser.</summary>
         internal static void Reset()
         {
-            lock (_shown)
-                _shown.Clear();
-            PendingChooser = null;
+            Shown.Clear();
+            Chooser = null;
         }
     }
 }

@@ -3,7 +3,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Markup;
@@ -46,10 +45,6 @@ namespace System.Windows.Controls
             get { return (Brush)GetValue(ForegroundProperty); }
             set { SetValue(ForegroundProperty, value); }
         }
-
-        public Brush Background { get; set; }
-        public double FontSize { get; set; }
-        public bool IsEnabled { get; set; }
 
         public bool Focus()
         {
@@ -99,8 +94,6 @@ namespace System.Windows.Controls
         public Panel() { _children = new UIElementCollection(this); }
 
         public UIElementCollection Children { get { return _children; } }
-        public Brush Background { get; set; }
-
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
             get { return _children.OfType<FrameworkElement>(); }
@@ -109,7 +102,6 @@ namespace System.Windows.Controls
 
     public class Grid : Panel { }
     public class StackPanel : Panel { }
-    public class Canvas : Panel { }
 
     [ContentProperty("Child")]
     public class Border : FrameworkElement
@@ -121,8 +113,6 @@ namespace System.Windows.Controls
             get { return _child; }
             set { _child = value; Adopt(value); }
         }
-
-        public Brush Background { get; set; }
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
@@ -151,7 +141,6 @@ namespace System.Windows.Controls
             set { SetValue(ForegroundProperty, value); }
         }
 
-        public double FontSize { get; set; }
     }
 
     public class TextBox : Control

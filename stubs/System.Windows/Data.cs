@@ -38,8 +38,6 @@ namespace System.ComponentModel
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay, OneTime, TwoWay }
-
     public interface IValueConverter
     {
         object Convert(object value, Type targetType, object parameter, CultureInfo culture);
@@ -48,22 +46,12 @@ namespace System.Windows.Data
 
     public class Binding
     {
-        public Binding() { }
-        public Binding(string path) { Path = new PropertyPath(path); }
-
         public PropertyPath Path { get; set; }
         public object Source { get; set; }
-        public BindingMode Mode { get; set; }
-        public IValueConverter Converter { get; set; }
-        public string ElementName { get; set; }
     }
 
     public class BindingExpression
     {
-        internal BindingExpression(Binding binding) { ParentBinding = binding; }
-
-        public Binding ParentBinding { get; private set; }
-
         public void UpdateSource() { }
     }
 

@@ -37,8 +37,6 @@ namespace System.Windows
 
     public class DependencyProperty
     {
-        public static readonly object UnsetValue = new object();
-
         private DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
         {
             Name = name;
@@ -95,11 +93,6 @@ namespace System.Windows
             return GetDefaultValue(dp);
         }
 
-        internal bool HasLocalValue(DependencyProperty dp)
-        {
-            return _values.ContainsKey(dp);
-        }
-
         /// <summary>The value when none is set here; FrameworkElement inherits some from its parent.</summary>
         internal virtual object GetDefaultValue(DependencyProperty dp)
         {
@@ -111,13 +104,6 @@ namespace System.Windows
             var oldValue = GetValue(dp);
             _values[dp] = value;
             OnValueChanged(dp, oldValue, value);
-        }
-
-        public void ClearValue(DependencyProperty dp)
-        {
-            var oldValue = GetValue(dp);
-            _values.Remove(dp);
-            OnValueChanged(dp, oldValue, GetValue(dp));
         }
 
         internal virtual void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)

@@ -35,11 +35,6 @@ namespace System.Windows.Threading
             return new DispatcherOperation();
         }
 
-        public DispatcherOperation BeginInvoke(Delegate d, params object[] args)
-        {
-            return BeginInvoke(() => d.DynamicInvoke(args));
-        }
-
         /// <summary>
         /// Stand-in only, for the host and tests: runs the action on the UI thread and waits until
         /// it and all that it queued have run. An exception of the action itself is rethrown here.
@@ -80,8 +75,6 @@ namespace System.Windows.Threading
                 }
                 catch (Exception ex)
                 {
-                    if (ex is Reflection.TargetInvocationException && ex.InnerException != null)
-                        ex = ex.InnerException;
                     Application.RaiseUnhandledException(ex);
                 }
                 lock (_idle)

@@ -56,9 +56,7 @@ namespace System.Windows
             set { SetValue(VisibilityProperty, value); }
         }
 
-        public double Opacity { get; set; }
         public Projection Projection { get; set; }
-        public Size DesiredSize { get; private set; }
         public Size RenderSize { get; internal set; }
 
         public event EventHandler<GestureEventArgs> Tap;
@@ -67,7 +65,6 @@ namespace System.Windows
 
         public void Measure(Size availableSize)
         {
-            DesiredSize = availableSize;
         }
 
         public virtual void Arrange(Rect finalRect)
@@ -102,8 +99,6 @@ namespace System.Windows
         internal Dictionary<string, object> NameScope;
 
         public string Name { get; set; }
-        public object Tag { get; set; }
-        public Style Style { get; set; }
         public DependencyObject Parent { get; internal set; }
 
         public object DataContext
@@ -193,7 +188,7 @@ namespace System.Windows
         public BindingExpression SetBinding(DependencyProperty dp, Binding binding)
         {
             // The binding engine is not rebuilt: the binding is kept, not evaluated.
-            var expression = new BindingExpression(binding);
+            var expression = new BindingExpression();
             _bindings[dp] = expression;
             return expression;
         }
@@ -211,10 +206,6 @@ namespace System.Windows
             foreach (var child in LogicalChildren)
                 child.RaiseLoaded();
         }
-    }
-
-    public class Style
-    {
     }
 
 }

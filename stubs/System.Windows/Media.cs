@@ -8,27 +8,7 @@ using System.Windows.Media.Animation;
 
 namespace System.Windows.Media
 {
-    public struct Color
-    {
-        public byte A { get; set; }
-        public byte R { get; set; }
-        public byte G { get; set; }
-        public byte B { get; set; }
-
-        public static Color FromArgb(byte a, byte r, byte g, byte b)
-        {
-            return new Color { A = a, R = r, G = g, B = b };
-        }
-    }
-
     public class Brush { }
-
-    public class SolidColorBrush : Brush
-    {
-        public SolidColorBrush() { }
-        public SolidColorBrush(Color color) { Color = color; }
-        public Color Color { get; set; }
-    }
 
     public class ImageSource { }
     public class Transform { }
@@ -37,7 +17,6 @@ namespace System.Windows.Media
     public class PlaneProjection : Projection
     {
         public double RotationX { get; set; }
-        public double RotationY { get; set; }
         public double LocalOffsetZ { get; set; }
     }
 

@@ -135,7 +135,6 @@ namespace CountDown.Tests
             Assert.Equal(new[] { "delete", "cancel" }, Guide.PendingButtons);
 
             Guide.Answer(button);
-            System.Threading.Thread.Sleep(200);
             Run(() => { });
 
             Assert.Equal(kept, Vm.Countdowns.Items.Contains(item));
