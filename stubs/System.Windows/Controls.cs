@@ -65,7 +65,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
-            get { return (_content as FrameworkElement) != null ? new[] { (FrameworkElement)_content } : new FrameworkElement[0]; }
+            get { return Single(_content); }
         }
     }
 
@@ -82,7 +82,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
-            get { return (_content as FrameworkElement) != null ? new[] { (FrameworkElement)_content } : new FrameworkElement[0]; }
+            get { return Single(_content); }
         }
     }
 
@@ -116,7 +116,7 @@ namespace System.Windows.Controls
 
         internal override IEnumerable<FrameworkElement> LogicalChildren
         {
-            get { return (_child as FrameworkElement) != null ? new[] { (FrameworkElement)_child } : new FrameworkElement[0]; }
+            get { return Single(_child); }
         }
     }
 

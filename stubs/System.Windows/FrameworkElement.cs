@@ -166,6 +166,12 @@ namespace System.Windows
             get { yield break; }
         }
 
+        internal static IEnumerable<FrameworkElement> Single(object child)
+        {
+            var element = child as FrameworkElement;
+            return element != null ? new[] { element } : new FrameworkElement[0];
+        }
+
         internal void Adopt(object child)
         {
             var element = child as FrameworkElement;
