@@ -38,7 +38,7 @@ namespace CountDown.Tests
         }
 
         [Fact]
-        public void Save_without_a_title_stays_on_the_page_and_adds_nothing()
+        public void Save_without_a_title_stays_on_the_page_with_the_item_still_editable()
         {
             Start();
             Run(() => Vm.AddCommand.Execute(null));
@@ -47,6 +47,27 @@ namespace CountDown.Tests
 
             Assert.IsType<AddEditPage>(Page);
             Assert.Single(Vm.Countdowns.Items);
+
+            Run(() =>
+            {
+                Vm.Countdowns.CurrentItem.Title = "Marathon";
+                Vm.SaveCommand.Execute(null);
+            });
+            Assert.IsType<MainPage>(Page);
+            Assert.Equal(2, Vm.Countdowns.Items.Count);
+
+            var item = Vm.Countdowns.Items[0];
+            Run(() => Vm.EditCommand.Execute(item));
+            Run(() =>
+            {
+                item.Title = "";
+                Vm.SaveCommand.Execute(null);
+            });
+            Assert.IsType<AddEditPage>(Page);
+
+            Run(() => Person.PressBack());
+            Assert.IsType<MainPage>(Page);
+            Assert.Equal("Christmas", item.Title);
         }
 
         [Fact]

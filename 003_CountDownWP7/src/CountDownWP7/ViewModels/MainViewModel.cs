@@ -294,14 +294,13 @@ namespace CountDownWP7.ViewModels
                     ((IEditableObject)current).EndEdit();
                     this.Navigator.GoBack();
                     // The item is added after navigating back. An item that is null or not valid
-                    // keeps its open edit and stays on the page, but CurrentItem is cleared either
-                    // way.
+                    // keeps its open edit and stays on the page as the CurrentItem.
                     this.Countdowns.Items.Add(current);
                     Refresh();
+                    this.Countdowns.CurrentItem = null;
                 }
             }
             catch { }
-            this.Countdowns.CurrentItem = null;
         }
         private void OnUpdate()
         {
@@ -321,10 +320,10 @@ namespace CountDownWP7.ViewModels
                     ((IEditableObject)current).EndEdit();
                     Refresh();
                     this.Navigator.GoBack();
+                    this.Countdowns.CurrentItem = null;
                 }
             }
             catch { }
-            this.Countdowns.CurrentItem = null;
         }
         private void OnCancel()
         {
