@@ -33,6 +33,7 @@ namespace CountDown.Tests
         {
             var page = OpenImport();
             var search = (PhoneTextBox)page.FindName("textBoxSearch");
+            Calendar.Appointments.Add(new Appointment { StartTime = DateTime.Today.AddMonths(3) });
 
             Run(() =>
             {
@@ -49,7 +50,7 @@ namespace CountDown.Tests
                 Person.Type(search, " ");
                 Person.TapActionIcon(search);
             });
-            Assert.Equal(3, Results(page).Length);
+            Assert.Equal(4, Results(page).Length);
         }
 
         [Theory]

@@ -33,16 +33,17 @@ namespace CountDownWP7.Models
             {
                 var alarmname = item.Guid.ToString();
                 // An existing alarm with this item's Guid is removed first, since the name is
-                // reused for the new one.
+                // reused for the new one; IsAlarm is false from then until the new one is added.
                 if (ScheduledActionService.Find(alarmname) != null)
                 {
                     ScheduledActionService.Remove(alarmname);
+                    item.IsAlarm = false;
                 }
 
                 var alarm = item.GetAlarm();
                 
                 ScheduledActionService.Add(alarm);
-                // Set only after Add succeeds; if any step throws, IsAlarm keeps its old value.
+                // Set only after Add succeeds; if a step throws, IsAlarm is not set to true.
                 item.IsAlarm = true;
             }
             catch (Exception)

@@ -310,12 +310,11 @@ namespace CountDownWP7.ViewModels
                 if (current != null && current.IsValid)
                 {
                     // A changed date needs a new alarm, so an existing alarm is removed and set
-                    // again, and IsAlarm is set back to true afterwards.
+                    // again; IsAlarm is true again only if the new alarm could be added.
                     if (current.IsAlarm)
                     {
                         current.RemoveAlarm();
                         current.SetAlarm();
-                        current.IsAlarm = true;
                     }
                     ((IEditableObject)current).EndEdit();
                     Refresh();

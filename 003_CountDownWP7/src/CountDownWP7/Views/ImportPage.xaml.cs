@@ -71,9 +71,9 @@ namespace CountDownWP7.Views
             }
             else
             {
-                // Convert.ToString turns a null Subject into an empty string, so appointments
-                // without a subject do not throw here and only match when no filter applies.
-                return results.ToArray().Where(r => Convert.ToString(r.Subject).ToLower().Contains(searchtext)).ToArray();
+                // A null Subject counts as an empty string, so appointments without a subject do
+                // not throw here and only match when no filter applies.
+                return results.ToArray().Where(r => (r.Subject ?? string.Empty).ToLower().Contains(searchtext)).ToArray();
             }
 
         }
@@ -167,7 +167,8 @@ namespace CountDownWP7.Views
 
         /// <summary>
         /// Runs the action once on the UI thread after the given delay; a period of 0 stops the
-        /// timer from repeating.
+        /// timer from repeating, and the action on the UI thread disposes the timer, which keeps
+        /// it referenced until then.
         /// </summary>
         public void StartDelayed(Action action, int miliseconds)
         {
@@ -176,6 +177,7 @@ namespace CountDownWP7.Views
             {
                 Dispatcher.BeginInvoke(() =>
                 {
+                    timer.Dispose();
                     action();
                 });
             }, null, miliseconds, 0);
