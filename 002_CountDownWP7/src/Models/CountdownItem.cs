@@ -586,11 +586,13 @@ namespace CountDownWP7.Models
         /// </summary>
         public void DeleteTileImages()
         {
-            IsolatedStorageFile fileSystem = IsolatedStorageFile.GetUserStoreForApplication();
-            if (fileSystem.FileExists(BackTileFileName))
-                fileSystem.DeleteFile(BackTileFileName);
-            if (fileSystem.FileExists(FrontTileFileName))
-                fileSystem.DeleteFile(FrontTileFileName);
+            using (IsolatedStorageFile fileSystem = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                if (fileSystem.FileExists(BackTileFileName))
+                    fileSystem.DeleteFile(BackTileFileName);
+                if (fileSystem.FileExists(FrontTileFileName))
+                    fileSystem.DeleteFile(FrontTileFileName);
+            }
         }
     }
 }
