@@ -88,7 +88,7 @@ namespace CountDownWP7
         private void RootFrame_NavigationFailed(object sender, NavigationFailedEventArgs e)
         {
             // Navigation failures are reported together with the app version.
-            LittleWatson.ReportException(e.Exception, "Countdown version: " + Application.Current.GetVersion2());
+            LittleWatson.ReportException(e.Exception, "Countdown version: " + Application.Current.GetVersion());
             if (Debugger.IsAttached)
             {
                 // A navigation has failed; break into the debugger
@@ -98,7 +98,7 @@ namespace CountDownWP7
 
         private void Application_UnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
         {
-            LittleWatson.ReportException(e.ExceptionObject, "Countdown version: " + Application.Current.GetVersion2());
+            LittleWatson.ReportException(e.ExceptionObject, "Countdown version: " + Application.Current.GetVersion());
 
             if (Debugger.IsAttached)
             {
@@ -147,7 +147,7 @@ namespace CountDownWP7
         }
 
 
-        private void Restore(bool p)
+        private void Restore(bool launching)
         {
            try
             {

@@ -98,12 +98,12 @@ namespace CountDownWP7.Models
             else
             {
                 // start async workloads
-                var amw = new AsyncWorkloadHelper.AsyncWorkManager<CountdownItem, string>();
+                var workManager = new AsyncWorkloadHelper.AsyncWorkManager<CountdownItem, string>();
                 foreach (var item in Items.Where(i => i.IsLiveTile))
-                    amw.AddWorkItem(CreateFrontImageFor, item);
+                    workManager.AddWorkItem(CreateFrontImageFor, item);
 
                 // wait until we have all front images
-                amw.WaitAll();
+                workManager.WaitAll();
 
                 // update live tiles
                 foreach (var item in Items.Where(i => i.IsLiveTile))

@@ -57,12 +57,12 @@ namespace CountDownWP7.Views
             // Guid.Parse throws if that value is not a valid GUID.
             if (qs.ContainsKey("guid") && !_navigated)
             {
-                var smallTile = Guid.Parse(qs["guid"]);
+                var guid = Guid.Parse(qs["guid"]);
                 _navigated = true;
 
                 var vm = this.DataContext as MainViewModel;
 
-                var ci = vm.Countdowns.Items.FirstOrDefault(i => smallTile == i.Guid);
+                var ci = vm.Countdowns.Items.FirstOrDefault(i => guid == i.Guid);
 
                 vm.OpenCommand.Execute(ci);
             }

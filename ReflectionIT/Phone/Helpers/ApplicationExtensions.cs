@@ -7,7 +7,7 @@ namespace ReflectionIT.Phone.Helpers
         /// <summary>
         /// The version of the app's assembly, for example "1.0.0.0".
         /// </summary>
-        public static string GetVersion2(this Application application)
+        public static string GetVersion(this Application application)
         {
             return application.GetType().Assembly.GetName().Version.ToString();
         }
