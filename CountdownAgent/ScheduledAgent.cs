@@ -38,9 +38,8 @@ namespace CountdownAgent
                     countDownItems.UpdateTiles();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var a = ex.Message;
             }
             finally
             {

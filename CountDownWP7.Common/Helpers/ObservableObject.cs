@@ -21,11 +21,9 @@ namespace CountDownWP7.Helpers
         /// Reads the name from a lambda such as () =&gt; Title, so renaming the property keeps the
         /// notification in step.
         /// </summary>
-        protected virtual void OnPropertyChanged<TViewModel>(Expression<Func<TViewModel>> property)
+        protected virtual void OnPropertyChanged<TProperty>(Expression<Func<TProperty>> property)
         {
-            var lambda = (LambdaExpression)property;
-
-            var memberExpression = lambda.Body as MemberExpression;
+            var memberExpression = property.Body as MemberExpression;
 
             var memberInfo = memberExpression.Member;
 

@@ -300,8 +300,8 @@ namespace CountDownWP7.Models
             // background.
             if (passedTime.TotalDays > 10) // app wasn't started in 10 days, time to give a update hint
             {
-                result.BackTitle = (Countdowns.LastStarted.AddDays(14).ToString("d MMM H:mm"));
-                result.BackContent = ("open app before");
+                result.BackTitle = Countdowns.LastStarted.AddDays(14).ToString("d MMM H:mm");
+                result.BackContent = "open app before";
             }
             else
             {
@@ -312,15 +312,15 @@ namespace CountDownWP7.Models
                 switch (Background)
                 {
                     case BackgroundType.LastUpdated:
-                        result.BackTitle = (DateTime.Now.ToString("d MMM H:mm"));
-                        result.BackContent = ("last updated");
+                        result.BackTitle = DateTime.Now.ToString("d MMM H:mm");
+                        result.BackContent = "last updated";
                         break;
                     case BackgroundType.FreeText:
-                        result.BackContent = (BackgroundText);
-                        result.BackTitle = (Title);
+                        result.BackContent = BackgroundText;
+                        result.BackTitle = Title;
                         break;
                     case BackgroundType.Picture:
-                        result.BackTitle = (Title);
+                        result.BackTitle = Title;
                         result.BackBackgroundImage = BackTileUri;
                         break;
                 }
@@ -354,15 +354,11 @@ namespace CountDownWP7.Models
 
             if (Foreground == ForegroundType.White)
             {
-                var c = new TileClock();
-                c.DataContext = this;
-                control = c;
+                control = new TileClock { DataContext = this };
             }
             else
             {
-                var c = new Tile2Clock();
-                c.DataContext = this;
-                control = c;
+                control = new Tile2Clock { DataContext = this };
             }
 
             WriteableBitmap renderBitmap = RenderToWriteableBitmap(control);

@@ -57,11 +57,9 @@ namespace CountDownWP7.Models
             Items.Clear();
             var element = XElement.Parse(xml);
 
-            CountdownItem item;
             foreach (var dateElement in element.Elements("Item"))
             {
-                item = new CountdownItem(dateElement);
-                Items.Add(item);
+                Items.Add(new CountdownItem(dateElement));
             }
 
             var editIndexAttribute = element.Attribute("EditIndex");

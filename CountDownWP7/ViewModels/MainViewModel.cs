@@ -67,8 +67,7 @@ namespace CountDownWP7.ViewModels
 
             // The sample item targets this year's 25 December, or next year's once today is past
             // it. On 25 December itself Today equals the target, so it stays this year.
-            DateTime christmas = DateTime.Today;
-            christmas = new DateTime(christmas.Year , 12, 25);
+            DateTime christmas = new DateTime(DateTime.Today.Year, 12, 25);
             if (DateTime.Today > christmas)
             {
                 christmas = christmas.AddYears(1);
