@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Jobs 15, 16 and 17: trial, the agent on what the app saved, crash reports.</summary>
+    /// <summary>Trial, the agent on what the app saved, crash reports.</summary>
     public class AppTests : PhoneTest
     {
         [Theory]

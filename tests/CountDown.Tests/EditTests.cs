@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Jobs 3, 4 and 5: add, edit and delete a countdown.</summary>
+    /// <summary>Add, edit and delete a countdown.</summary>
     public class EditTests : PhoneTest
     {
         private string PageTitle

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Job 18: the flip controls and the converters.</summary>
+    /// <summary>The flip controls and the converters.</summary>
     public class FlipTests : PhoneTest
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Job 13: import a countdown from the calendar.</summary>
+    /// <summary>Import a countdown from the calendar.</summary>
     public class ImportTests : PhoneTest
     {
         private ImportPage OpenImport()

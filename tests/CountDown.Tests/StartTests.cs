@@ -10,7 +10,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Jobs 1, 2 and 7: start, leave and come back, start from a pinned tile.</summary>
+    /// <summary>Start, leave and come back, start from a pinned tile.</summary>
     public class StartTests : PhoneTest
     {
         private static CountdownItem Item(string title, double days)

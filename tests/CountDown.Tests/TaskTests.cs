@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Jobs 10, 11, 12 and 14: back-tile picture, alarm, share and about.</summary>
+    /// <summary>Back-tile picture, alarm, share and about.</summary>
     public class TaskTests : PhoneTest
     {
         private static MemoryStream Photo()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CountDown.Tests
 {
-    /// <summary>Jobs 8 and 9: pin and unpin, and what the tile shows.</summary>
+    /// <summary>Pin and unpin, and what the tile shows.</summary>
     public class TileTests : PhoneTest
     {
         [Theory]
