@@ -170,7 +170,7 @@ namespace CountDownWP7.Views
         /// timer from repeating, and the action on the UI thread disposes the timer, which keeps
         /// it referenced until then.
         /// </summary>
-        public void StartDelayed(Action action, int miliseconds)
+        public void StartDelayed(Action action, int milliseconds)
         {
             Timer timer = null;
             timer = new Timer(state =>
@@ -180,7 +180,7 @@ namespace CountDownWP7.Views
                     timer.Dispose();
                     action();
                 });
-            }, null, miliseconds, 0);
+            }, null, milliseconds, 0);
         }
 
         private void ButtonCancel_Click(object sender, EventArgs e)

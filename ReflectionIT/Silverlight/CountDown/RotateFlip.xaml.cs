@@ -70,7 +70,7 @@ namespace ReflectionIT.Silverlight.CountDown
             }
         }
 
-        private void SizeChaned(object sender, SizeChangedEventArgs e)
+        private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // LayoutRoot is kept at the control's actual height on every resize, so the Viewboxes
             // scale the digits to that height.
